@@ -130,6 +130,48 @@ namespace IFDataObjects
     }
     #endregion
 
+    #region ExportersList
+    class ExportersList
+    {
+        // Names of the SREC exporters that the ECU application can be taken from.
+        static internal string[] ListofExporters = new string[0];
+    }
+    #endregion
+
+    #region ExporterConverter
+    public class ExporterConverter : StringConverter
+    {
+        public override Boolean GetStandardValuesSupported(ITypeDescriptorContext context)
+        {
+            return true;
+        }
+
+        public override Boolean GetStandardValuesExclusive(ITypeDescriptorContext context)
+        {
+            return true;
+        }
+
+        public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+        {
+            return new StandardValuesCollection(ExportersList.ListofExporters);
+        }
+    }
+    #endregion
+
+    #region EventAdder
+    public static class EventAdder
+    {
+        /// <summary>
+        /// Appends the event template of a blueprint to moduleText, with its event name and ID
+        /// placeholders filled.
+        /// </summary>
+        public static void AddEvent(string eventTemplate, ref string moduleText, string eventName, uint eventId)
+        {
+            moduleText += eventTemplate.Replace("<<EVENT_NAME>>", eventName).Replace("<<EVENT_ID>>", eventId.ToString());
+        }
+    }
+    #endregion
+
 
     public class torneTec_EIF_Characteristics : IFExportA2L_IFDATA
     {

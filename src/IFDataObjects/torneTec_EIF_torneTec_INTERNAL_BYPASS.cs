@@ -21,7 +21,7 @@ using System;
     public class torneTec_EIF_torneTec_INTERNAL_BYPASS : IFExportA2L_IFDATA
     {
         private Access access;
-        private Container Handle;
+        private torneTec.EIF.Container Handle;
         torneTec.EIF.Messages.Definitions.Interfaces.IFMessages IFMsg;
         private IDataAccessor<string> datName;
         private IDataAccessor<ulong> datAddress;
@@ -46,7 +46,7 @@ using System;
         private IObjectBase obj;
 		private List<IObjectBase> exportersSrec = new List<IObjectBase>();
 		private string _DsEcuIntSvcExtToolCfg;
-		private static Regex regexIF_DataStart = new Regex(@"@IF_DATA\sdSPACE_INTERNAL_BYPASS@", RegexOptions.Compiled);
+		private static Regex regexIF_DataStart = new Regex(@"@IF_DATA\storneTec_INTERNAL_BYPASS@", RegexOptions.Compiled);
 		private static Regex regexMem_Segment = new Regex(@"@FREE_MEMORY_SEGMENT@", RegexOptions.Compiled);
 		private static Regex regexEvent = new Regex(@"@EVENT@", RegexOptions.Compiled);
 		private static Regex regexIF_DataEnd = new Regex(@"@end\sIF_DATA@", RegexOptions.Compiled);
@@ -161,7 +161,7 @@ using System;
         private void InitBase(Access access, IObjectBase obj)
         {			
 			this.access = access;
-			Handle = new Container("torneTec_EIF_GUI_Exporter_A2L", "");
+			Handle = new torneTec.EIF.Container("torneTec_EIF_GUI_Exporter_A2L", "");
             Handle.Add(typeof(Access), this.access);
 			datName = this.access.DataAspect.GetDataAccessor<string>("Name");
 			datFlags = this.access.DataAspect.GetDataAccessor<uint>("Flags");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using TorneTec.Hbc.Data;
-using torneTec.EIF.Container;
 using torneTec.EIF.GUI.Definitions.Interfaces;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -227,7 +226,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                         Uri projuri = new Uri(projPath, UriKind.Absolute);
                         Uri uri = new Uri(dir, UriKind.Absolute);
                         Uri relativeUri = projuri.MakeRelativeUri(uri);
-                        dir = Uri.UnescapeDataString(relativeUri.ToString()).Replace('/', Path.DirectorySeparatorChar);
+                        dir = Uri.UnescapeDataString(relativeUri.ToString()).Replace('/', '\\');
                     }
 
                     // On success the text box is rewritten in normalized form, so callers see a
@@ -287,7 +286,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                         Uri projuri = new Uri(projPath, UriKind.Absolute);
                         Uri uri = new Uri(dir, UriKind.Absolute);
                         Uri relativeUri = projuri.MakeRelativeUri(uri);
-                        dir = Uri.UnescapeDataString(relativeUri.ToString()).Replace('/', Path.DirectorySeparatorChar);
+                        dir = Uri.UnescapeDataString(relativeUri.ToString()).Replace('/', '\\');
                     }
                 }
             }

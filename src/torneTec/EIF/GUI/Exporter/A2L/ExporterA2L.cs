@@ -14,6 +14,8 @@ using TorneTec.Hbc.Data;
 
 namespace torneTec.EIF.GUI.Exporter.A2L
 {
+    using Object = torneTec.EIF.Object.Object;
+
     public class ExporterA2L : IFExport, IFExportChildren
     {
         object baseObject;
