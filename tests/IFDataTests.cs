@@ -33,6 +33,19 @@ public class IFDataTests
         Assert.Equal(new[] { "/begin EVENT \"Task_10ms\" 1", "/begin EVENT \"Task_100ms\" 2" }, Lines(output, "/begin EVENT"));
     }
 
+    [Fact]
+    public void JtagBlock_TakesTheOnlyClock_OfAModuleThatOffersOne()
+    {
+        var host = new Host();
+        host.Relate("tagFrequencies", "torneTec_EIF_Tag", "freq6");
+        host.Open();
+        host.Accept("out.a2l", "", "JTAG_OCDS_BYPASS");
+
+        host.Perform();
+
+        Assert.Equal(new[] { "JTAG_CLOCK_DIVIDER 4" }, Lines(host.Output(), "JTAG_CLOCK_DIVIDER"));
+    }
+
     [Theory]
     [InlineData(0UL, "BITS 1")]
     [InlineData(2UL, "BITS 16")]

@@ -226,7 +226,7 @@ namespace IFDataObjects
                                 // This is a reverse lookup from the divider value to its frequency
                                 // name. The first name with a matching divider wins. If nothing
                                 // matches, the empty string makes the JTAGClock setter fall back
-                                // to the second entry.
+                                // to the second entry, or to the only one.
                                 if (val == (uint)values[key])
                                 {
                                     freqName = clock;
@@ -540,9 +540,9 @@ namespace IFDataObjects
 				{
                     if (JTAGClockList.ListofClocks.Any())
 					{
-                        // The default is the second clock entry, not the first. With exactly one
-                        // entry this index is out of range and throws.
-                        this.JTAGClock = JTAGClockList.ListofClocks.Keys.ToList<string>()[1];
+                        // The default is the second clock entry, not the first, or the only
+                        // entry where there is one.
+                        this.JTAGClock = JTAGClockList.ListofClocks.Keys.ToList<string>()[Math.Min(1, JTAGClockList.ListofClocks.Count - 1)];
                         uint val = 2;
                         JTAGClockList.ListofClocks.TryGetValue(this.JTAGClock, out val);
                         this.SetValue("JTAGClockDivider", val);
@@ -565,7 +565,7 @@ namespace IFDataObjects
                 {
                     if (JTAGClockList.ListofClocks.Any())
                     {
-                        this._JTAGClock = JTAGClockList.ListofClocks.Keys.ToList<string>()[1];
+                        this._JTAGClock = JTAGClockList.ListofClocks.Keys.ToList<string>()[Math.Min(1, JTAGClockList.ListofClocks.Count - 1)];
                         JTAGClockList.ListofClocks.TryGetValue(this._JTAGClock, out val);
                     }
                     else
@@ -579,9 +579,9 @@ namespace IFDataObjects
 
                     if (!JTAGClockList.ListofClocks.TryGetValue(this._JTAGClock, out val))
                     {
-                        // An unknown name also falls back to the second entry. This throws if
-                        // fewer than two clocks were loaded.
-                        this._JTAGClock = JTAGClockList.ListofClocks.Keys.ToList<string>()[1];
+                        // An unknown name also falls back to the second entry, or to the only
+                        // one.
+                        this._JTAGClock = JTAGClockList.ListofClocks.Keys.ToList<string>()[Math.Min(1, JTAGClockList.ListofClocks.Count - 1)];
                         JTAGClockList.ListofClocks.TryGetValue(this._JTAGClock, out val);
                     }
 				}
