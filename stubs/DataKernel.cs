@@ -236,16 +236,22 @@ namespace TorneTec.Hbc.Data
 
     /// <summary>
     /// Ordered children per parent under a name; a name ending in "Inverse" answers the parents
-    /// of a child under the name without it.
+    /// of a child under the name without it. The kernel derives the SREC exporters an IF_DATA
+    /// may take its ECU application from: those among the exporters of the application of its
+    /// A2L exporter.
     /// </summary>
     class RelationAccessor : IRelationAccessor
     {
         const string inverseSuffix = "Inverse";
+        readonly Access access;
         readonly Dictionary<IObjectBase, List<IObjectBase>> links;
         readonly bool inverse;
+        readonly bool ifDataToSrec;
 
         internal RelationAccessor(Access access, string name)
         {
+            this.access = access;
+            ifDataToSrec = name == "torneTec_EIF_Datahandler_Exporter_IF_DATA2Srec";
             inverse = name.EndsWith(inverseSuffix);
             if (inverse)
             {
@@ -263,6 +269,13 @@ namespace TorneTec.Hbc.Data
             if (parent == null)
             {
                 return new List<IObjectBase>();
+            }
+            if (ifDataToSrec)
+            {
+                return new RelationAccessor(access, "torneTec_EIF_Exporter_File_A2L_IF_DATAInverse").Children(parent)
+                    .SelectMany(new RelationAccessor(access, "torneTec_EIF_Datahandler_Exporter_Application").Children)
+                    .SelectMany(new RelationAccessor(access, "torneTec_EIF_Exporter_Application").Children)
+                    .Where(e => ((DataObject)e).EntityType == "torneTec_EIF_Exporter_File_Srec").ToList();
             }
             if (inverse)
             {
