@@ -535,7 +535,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
         private void SelectCheckBox(int rowIndex, bool selected)
         {
             //selected state changed
-            dataGridViewA2LInformation.CurrentRow.Cells[ColumnSelected.Index].Value = selected;
+            dataGridViewA2LInformation.Rows[rowIndex].Cells[ColumnSelected.Index].Value = selected;
             if (selected)
             {
                 ConfigureInformation(rowIndex, false);
@@ -592,8 +592,9 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                 return;
             }
 
-            // The cast assumes every row's checkbox cell holds a bool; a null value would throw.
-            bool selected = (bool)dataGridViewA2LInformation.CurrentRow.Cells[ColumnSelected.Index].Value;
+            // The clicked row's edited value holds the check box's new state, also while the
+            // grid is still editing the cell.
+            bool selected = (bool)dataGridViewA2LInformation.Rows[e.RowIndex].Cells[ColumnSelected.Index].EditedFormattedValue;
 
             // A Space press was already handled in KeyDown. The click event it raises is skipped
             // here so the action does not run twice, and the flag is reset on every click.
@@ -601,11 +602,12 @@ namespace torneTec.EIF.GUI.Exporter.A2L
             {
                 if (dataGridViewA2LInformation.Columns[e.ColumnIndex].Index == this.ColSelected.Index)
                 {
-                    SelectCheckBox(dataGridViewA2LInformation.CurrentRow.Index, selected);
+                    SelectCheckBox(e.RowIndex, selected);
+                    dataGridViewA2LInformation.EndEdit();
                 }
                 if (dataGridViewA2LInformation.Columns[e.ColumnIndex].Index == this.ColConfig.Index)
                 {
-                    OpenIFDataConfig(dataGridViewA2LInformation.CurrentRow.Index);
+                    OpenIFDataConfig(e.RowIndex);
                 }
             }
             pressedKey = Keys.None;
