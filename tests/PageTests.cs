@@ -116,7 +116,8 @@ public class PageTests
     [InlineData("a//b\\\\c", "a\\b\\c\\")]
     [InlineData("\\\\server\\share\\", "\\\\server\\share\\")]
     [InlineData("\\\\C:\\x", "C:\\x\\")]
-    public void FixPath_FoldsSeparatorsIntoOneBackslash_AndKeepsAUncStart(string dir, string expected)
+    [InlineData("\\home\\\\x/", "\\home\\x\\")]
+    public void FixPath_FoldsSeparatorsIntoOneBackslash_AndKeepsAUncOrRootedStart(string dir, string expected)
     {
         Assert.Equal(expected, ConfigDialogCtrlA2L.FixPath(dir));
     }

@@ -231,7 +231,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
 
                     // On success the text box is rewritten in normalized form, so callers see a
                     // changed Text after validation.
-                    textBoxSourceFileName.Text = dir + file;
+                    textBoxSourceFileName.Text = (dir + file).Replace('/', '\\');
 
                 }
                 catch (Exception ex)
@@ -295,7 +295,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                 retError = "The Export file '" + fileName + "' has not a valid directory path. " + ex.Message;
                 return false;
             }
-            string textBoxFileName = dir + file;
+            string textBoxFileName = (dir + file).Replace('/', '\\');
             string pathAndFilename = dirNoTronque + file;
 
             // Test to know if the directory exist and if it is a valid directory
@@ -404,11 +404,15 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                     directory += file + "\\";
                 }
             }
-            // A leading "\\" is restored for UNC paths, since splitting removed it; a path holding
-            // a colon is not treated as UNC.
+            // A leading "\\" is restored for UNC paths, and a single leading "\" for rooted ones,
+            // since splitting removed them; a path holding a colon keeps neither.
             if (dir.Trim().StartsWith(@"\\") && !dir.Contains(@":"))
             {
                 directory = @"\\" + directory;
+            }
+            else if (dir.Trim().StartsWith(@"\") && !dir.Contains(@":"))
+            {
+                directory = @"\" + directory;
             }
             return directory;
         }
