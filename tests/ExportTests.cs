@@ -10,8 +10,9 @@ public class ExportTests
     public void Export_WithoutSourceA2L_WritesTemplatesAndNumberedModules_IntoTheApplicationsExportFolder()
     {
         var host = new Host();
+        host.Set(host.Access.Find("tagChar"), "Value", "XCP");
         host.Open();
-        Assert.True(host.Accept("out.a2l", "", "JTAG_OCDS_BYPASS", "torneTec_INTERNAL_BYPASS"));
+        Assert.True(host.Accept("out.a2l", "", "XCP", "JTAG_OCDS_BYPASS", "torneTec_INTERNAL_BYPASS"));
 
         Assert.Equal("", host.Perform());
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using torneTec.EIF.GUI.Definitions.Interfaces;
@@ -24,6 +25,10 @@ public class PageTests
         Assert.True(host.Row("Characteristics").Cells[page.ColConfig.Index].ReadOnly);
         Assert.False(host.Row("JTAG_OCDS_BYPASS").Cells[page.ColConfig.Index].ReadOnly);
         Assert.Equal("EngineCtrl_(1).a2l", host.Controls[0].Text);
+
+        host.Set(host.Configuration, "Name", "Export");
+        host.Open();
+        Assert.Equal("EngineCtrl_Export.a2l", host.Controls[0].Text);
     }
 
     [Fact]
@@ -48,6 +53,12 @@ public class PageTests
 
         host.Exporter.SetParameters(host.Configuration, pageParams);
         Assert.Equal(new[] { "Source A2L file: Source.a2l", "Export A2L file: sub\\out.a2l" }, host.Exporter.GetProperties(host.Configuration));
+
+        string existing = Path.Combine(host.ProjectFolder, "sub", "out.a2l");
+        Directory.CreateDirectory(Path.GetDirectoryName(existing));
+        File.WriteAllText(existing, "kept");
+        Assert.True(((IFWizChildControls)host.Page).GetValidatedParams(out pageParams, out invalidCtrl, false));
+        Assert.Equal("kept", File.ReadAllText(existing));
     }
 
     [Fact]

@@ -306,11 +306,15 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                     try
                     {
                         // Opening in append mode and closing tests that the file can be written
-                        // there. The following Delete also removes an export file that already
-                        // existed.
+                        // there. Only a file that this test created is deleted again; an export
+                        // file that already existed stays.
+                        bool existed = File.Exists(pathAndFilename);
                         StreamWriter sw = new StreamWriter(pathAndFilename, true);
                         sw.Close();
-                        File.Delete(pathAndFilename);
+                        if (!existed)
+                        {
+                            File.Delete(pathAndFilename);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -330,10 +334,15 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                 try
                 {
                     // Creating and deleting the directory checks the path is creatable. If
-                    // creation succeeds the directory is removed again, so nothing is left behind,
-                    // and the method still returns true.
+                    // creation succeeds the highest level it created is removed again with all
+                    // below it, so nothing is left behind, and the method still returns true.
+                    DirectoryInfo created = new DirectoryInfo(dirNoTronque);
+                    while (created.Parent != null && !created.Parent.Exists)
+                    {
+                        created = created.Parent;
+                    }
                     Directory.CreateDirectory(dirNoTronque);
-                    Directory.Delete(dirNoTronque);
+                    created.Delete(true);
                 }
                 catch (PathTooLongException ex)
                 {
@@ -584,6 +593,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                 {
                     dlgParams.ShowDialog(this);
                 }
+                dlgParams.Dispose();
 
                 Application.DoEvents();
             }

@@ -190,11 +190,10 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                     // class looked up next is "IFDataObjects.torneTec_EIF_XYZ" in this assembly.
                     String objType = datEntityTypeName.GetValue(IF_DATA).Replace(if_data_types_prefix, "");
                     Type tyExporterToCast = Assembly.GetExecutingAssembly().GetType("IFDataObjects.torneTec_EIF_" + objType);
-                    // The type must take (access, messages, IF_DATA) as constructor arguments. If
-                    // the type is not found, tyExporterToCast is null and Activator throws. A type
-                    // that does not implement IFExportA2L_IFDATA is skipped silently through the
-                    // null check.
-                    IFExportA2L_IFDATA exporterToCast = Activator.CreateInstance(tyExporterToCast, new object[] { access, messages, IF_DATA }) as IFExportA2L_IFDATA;
+                    // The type must take (access, messages, IF_DATA) as constructor arguments. A
+                    // type that is not found, or that does not implement IFExportA2L_IFDATA, is
+                    // skipped silently through the null check.
+                    IFExportA2L_IFDATA exporterToCast = tyExporterToCast == null ? null : Activator.CreateInstance(tyExporterToCast, new object[] { access, messages, IF_DATA }) as IFExportA2L_IFDATA;
                     if (exporterToCast != null)
                     {
                         string swModule = datSWModule.GetValue(IF_DATA);
@@ -420,9 +419,8 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                         {
                             string name = datName.GetValue(configuration);
                             // Keeps the text from the last "(" onward, with the parenthesis
-                            // included. A name without "(" makes LastIndexOf return -1, and
-                            // Substring throws.
-                            String configuration_Name = name.Substring(name.LastIndexOf('('));
+                            // included, or the whole name when it holds no "(".
+                            String configuration_Name = name.Substring(Math.Max(0, name.LastIndexOf('(')));
                             defValues[0] = datName.GetValue(application) + "_" + configuration_Name + ".a2l";
                         }
                     }
@@ -482,7 +480,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
         /// This method pairs each old IF_DATA with a new one of the same entity type. Old ones
         /// without a match are marked IsDeleted. The relation is then reset to the keys: matched
         /// old objects keep their saved settings, and only unmatched new objects are added. The new
-        /// objects that did get matched stay out of the relation.
+        /// objects that did get matched stay out of the relation and are marked IsDeleted.
         /// </summary>
         private void MergeOldNewUpdateData(ConfigDialogCtrlA2L dlg, IObjectBase a2lObj, List<IObjectBase> oldA2L_IF_DATAs, List<IObjectBase> newA2L_IF_DATAs
             , Dictionary<IObjectBase, List<string>> IfDataBySWModule, IAccessTransaction iAccessTransaction)
@@ -515,6 +513,12 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                 if (!relations.Values.Contains(ifdata))
                 {
                     relations.Add(ifdata, null);
+                }
+                else
+                {
+                    access.TransactionAspect.SwitchToWritingState(iAccessTransaction);
+                    datIsDeleted.SetValue(ifdata, true);
+                    access.TransactionAspect.SwitchToReadingState(iAccessTransaction);
                 }
             }
 
