@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using IFDataObjects;
 using TorneTec.Hbc.Data;
 using Xunit;
 
@@ -112,9 +114,9 @@ public class IFDataTests
     }
 
     [Theory]
-    [InlineData("tagFrequencies", "PROCESSORTYPES")]
-    [InlineData("tagProcessors", "JTAGFrequencies")]
-    public void JtagBlock_ReportsAMissingTag_OfItsModule(string keptTag, string missingTag)
+    [InlineData("tagFrequencies", "PROCESSORTYPES", "")]
+    [InlineData("tagProcessors", "JTAGFrequencies", "MPC57xx")]
+    public void JtagBlock_ReportsAMissingTag_OfItsModule(string keptTag, string missingTag, string processor)
     {
         var host = new Host();
         host.Relate("tagJtag", "torneTec_EIF_Tag", keptTag);
@@ -123,6 +125,9 @@ public class IFDataTests
         string messages = Host.Messages(() => host.Accept("out.a2l", "", "JTAG_OCDS_BYPASS"));
 
         Assert.Contains("The required tag: '" + missingTag + "' was not found in the Software Module 'JtagBypass'.", messages);
+        var settings = new torneTec_EIF_JTAG_OCDS_BYPASS(host.Access, new Dictionary<string, object>(), host.IFData("JTAG_OCDS_BYPASS"), "JtagBypass", host.Tool);
+        Assert.Equal(processor, settings.TargetProcessorName);
+        Assert.NotNull(settings.JTAGClock);
     }
 
     [Fact]

@@ -92,7 +92,8 @@ namespace IFDataObjects
             if (null == tagProcessorTypes)
             {
                 IFMsg.AddMessage(MessageType.ERROR, moduleStr, null, "The required tag: 'PROCESSORTYPES' was not found in the Software Module '{0}'. The interface description will not be created. Please fix this in the Software Module description file.", swModule);
-                // Returning here leaves the read transaction open and leaves every property unset.
+                // Returning here ends the read transaction and leaves every property unset.
+                access.TransactionAspect.EndReadTransaction(trans);
                 return; 
             }
             List<IObjectBase> LoP = relTags.Children(tagProcessorTypes).ToList();
@@ -109,6 +110,7 @@ namespace IFDataObjects
             if (null == tagJTAGFreq)
             {
                 IFMsg.AddMessage(MessageType.ERROR, moduleStr, null, "The required tag: 'JTAGFrequencies' was not found in the Software Module '{0}'. The interface description will not be created. Please fix this in the Software Module description file.", swModule);
+                access.TransactionAspect.EndReadTransaction(trans);
                 return;
             }
             List<IObjectBase> JCFrequs = relTags.Children(tagJTAGFreq).ToList();
@@ -434,8 +436,7 @@ namespace IFDataObjects
 		{
 			get
 			{
-				// ContainsKey throws an ArgumentNullException while the name has never been set,
-				// so the constructor must assign TargetProcessorName before this getter is read.
+				// A name that was never set is empty, and so falls back like an unknown one.
 				if (ProcessorsList.ListofProcessors.ContainsKey(this._TargetProcessorName))
 				{
 					return this._TargetProcessorName;
@@ -530,8 +531,7 @@ namespace IFDataObjects
 		{
 			get
 			{
-                // ContainsKey throws on a null key, so JTAGClock must have been set before the
-                // first read.
+                // A clock that was never set is empty, and so falls back like an unknown one.
                 if (JTAGClockList.ListofClocks.ContainsKey(this._JTAGClock))
 				{
 					return this._JTAGClock;
@@ -716,11 +716,11 @@ namespace IFDataObjects
 
         private string _dsswm_subinterrupt_bits;
 
-        private string _TargetProcessorName;
+        private string _TargetProcessorName = "";
 
         private string _TargetProcessorID;
 
-        private string _JTAGClock;
+        private string _JTAGClock = "";
 
         private bool _EnabledGatedClock;
 
