@@ -20,10 +20,31 @@ class Host
     public readonly Access Access = new Access();
     public readonly GuiConfiguration Tool = new GuiConfiguration();
     public readonly ExporterA2L Exporter = new ExporterA2L(null);
-    public readonly string ProjectFolder = Path.Combine(Path.GetTempPath(), "a2ltest" + Guid.NewGuid().ToString("N"));
+    public readonly string ProjectFolder = Path.Combine(TestFolder, Guid.NewGuid().ToString("N"));
     public readonly IObjectBase Configuration;
     public ConfigDialogCtrlA2L Page;
     public Control[] Controls;
+
+    /// <summary>
+    /// The project folders of one test run, removed again when the tests end.
+    /// </summary>
+    static readonly string TestFolder = Path.Combine(Path.GetTempPath(), "a2ltest" + Guid.NewGuid().ToString("N"));
+
+    static Host()
+    {
+        // The tests run in their own application domain where the runner offers one, else in
+        // the process's.
+        AppDomain.CurrentDomain.DomainUnload += RemoveTestFolder;
+        AppDomain.CurrentDomain.ProcessExit += RemoveTestFolder;
+    }
+
+    static void RemoveTestFolder(object sender, EventArgs e)
+    {
+        if (Directory.Exists(TestFolder))
+        {
+            Directory.Delete(TestFolder, true);
+        }
+    }
 
     public Host(string project = "SampleProject.xml")
     {
