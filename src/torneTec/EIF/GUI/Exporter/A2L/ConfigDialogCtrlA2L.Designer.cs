@@ -8,7 +8,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
         /// </summary> 
         private System.ComponentModel.IContainer components = null;
 
-        static Regex r = new Regex("[" + Regex.Escape("\\/:*?\"<>|") + "]", RegexOptions.Compiled);
+        static Regex regexInvalidFileNameChars = new Regex("[" + Regex.Escape("\\/:*?\"<>|") + "]", RegexOptions.Compiled);
 
         /// <summary> 
         /// Verwendete Ressourcen bereinigen.

@@ -162,7 +162,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
             // Only the part after the last backslash is tested against the reserved characters, so
             // a colon in the directory part (a drive letter) passes; slashes were already turned
             // into backslashes above.
-            if (r.IsMatch(file))
+            if (regexInvalidFileNameChars.IsMatch(file))
             {
 			    string filename = "The Export filename '" + file;
 			    if (allowEmpty)
@@ -438,7 +438,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
             string strDir = file.Substring(0, nDirSep).Trim();
             // Names with reserved characters or a missing directory are cleared so the dialog
             // opens with defaults instead of failing on them.
-            if (r.IsMatch(strFileName))
+            if (regexInvalidFileNameChars.IsMatch(strFileName))
             {
                 strFileName = "";
             }
@@ -474,7 +474,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
             int nDirSep = file.LastIndexOf("\\") + 1;
             string strFileName = file.Substring(nDirSep).Trim();
             string strDir = file.Substring(0, nDirSep).Trim();
-            if (r.IsMatch(strFileName))
+            if (regexInvalidFileNameChars.IsMatch(strFileName))
             {
                 strFileName = "";
             }

@@ -28,7 +28,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
         /// Captures the leading whitespace together with "/begin MODULE" so that Split returns the
         /// header as its own element and it can be written back unchanged.
         /// </summary>
-        private static Regex r = new Regex(@"(\s*/begin\s*MODULE)", RegexOptions.Compiled);
+        private static Regex regexModuleBegin = new Regex(@"(\s*/begin\s*MODULE)", RegexOptions.Compiled);
 
         Dictionary<IObjectBase, ConfigDialogCtrlA2L> createdDialogs = new Dictionary<IObjectBase, ConfigDialogCtrlA2L>() { };
 
@@ -235,7 +235,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                     // the text before the first "/begin MODULE" line, the captured header itself,
                     // and the remainder. Any other length means no match, so the source file is
                     // rejected.
-                    string[] strings = r.Split(A2L_data, 2);
+                    string[] strings = regexModuleBegin.Split(A2L_data, 2);
                     if (strings.Length == 3)
                     {
                         // The generated module blocks are placed between the text before the first
