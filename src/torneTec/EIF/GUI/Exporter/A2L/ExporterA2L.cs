@@ -129,14 +129,14 @@ namespace torneTec.EIF.GUI.Exporter.A2L
             }
 
             // The exporter has no linked application, so it returns without adding any message.
-            IObjectBase objA2L = relExporterApplication.Children(objEXPORTER).FirstOrDefault();
-            if (objA2L == null)
+            IObjectBase objApplication = relExporterApplication.Children(objEXPORTER).FirstOrDefault();
+            if (objApplication == null)
             {
                 access.TransactionAspect.EndReadTransaction(trans);
                 return;
             }
 
-            string export_appl_config = datName.GetValue(objA2L);
+            string export_appl_config = datName.GetValue(objApplication);
 
             // eventually fixing fileExport
             int idx = fileExport.LastIndexOf(@"\") + 1;
@@ -198,7 +198,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                     {
                         string swModule = datSWModule.GetValue(IF_DATA);
                         // For some unknown reason, for high count of A2L modules, it might be that its number gets not correctly exported (rather a referenced Project MC) => Therefore we make it via a simple counter
-                        A2L_data += exporterToCast.GetA2LModule(objEXPORTER, objA2L, moduleCounter++, swModule);
+                        A2L_data += exporterToCast.GetA2LModule(objEXPORTER, objApplication, moduleCounter++, swModule);
                     }
                 }
             }
@@ -371,7 +371,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
             var trans = access.TransactionAspect.StartWriteTransaction(false);
 
             //! All A2L_IF_DATA linked to the selected EXPORT
-            var relata = new List<IObjectBase>(this.relA2L_IF_DATAs.Children(configuration));
+            var oldA2L_IF_DATAs = new List<IObjectBase>(this.relA2L_IF_DATAs.Children(configuration));
 
             //! Get the APPLICATION to read the SW_MODULEs
             IObjectBase application = relExporterApplication.Children(configuration).FirstOrDefault();
@@ -383,27 +383,27 @@ namespace torneTec.EIF.GUI.Exporter.A2L
             var listIfDatas = GetIF_DataFromSWModules(appIfDatas);
 
             //! Create A2L_IF_DATA as many as distinct IF_DATA are found
-            List<IObjectBase> Lst = new List<IObjectBase>();
+            List<IObjectBase> newA2L_IF_DATAs = new List<IObjectBase>();
             foreach (string ifdata in listIfDatas)
             {
                 this.genIF_DATA = access.DataAspect.GetGenerator<IObjectBase>(if_data_types_prefix + ifdata);
                 access.TransactionAspect.SwitchToWritingState(trans);
                 IObjectBase objTemp = genIF_DATA.Generate();
                 access.TransactionAspect.SwitchToReadingState(trans);
-                Lst.Add(objTemp);
+                newA2L_IF_DATAs.Add(objTemp);
             }
 
             //! Update A2L_IF_DATA miror class in FW
             access.TransactionAspect.SwitchToWritingState(trans);
-            relA2L_IF_DATAs.Add(Lst, configuration);
+            relA2L_IF_DATAs.Add(newA2L_IF_DATAs, configuration);
             access.TransactionAspect.SwitchToReadingState(trans);
 
             //! Merge new configuration with the saved one, remove in DB the IF_DATAs that are not anymore required
-            MergeOldNewUpdateData(dlg, configuration, relata, Lst, appIfDatas, trans);
+            MergeOldNewUpdateData(dlg, configuration, oldA2L_IF_DATAs, newA2L_IF_DATAs, appIfDatas, trans);
             dlg.DataGridViewA2LInformation.Sort(dlg.DataGridViewA2LInformation.Columns[dlg.ColInformationType.Index],ListSortDirection.Ascending);
 
             //! Call default wizard callback for getting controls
-            ((IFWizChildControls)dlg).GetControls(out controls, out defValues);
+            dlg.GetControls(out controls, out defValues);
 
             if (controls != null)
             {
