@@ -13,6 +13,7 @@ using System;
 	using System.IO;
 	using torneTec.EIF.Tools.Application;
 	using torneTec.EIF.GUI.Exporter.A2L;
+	using torneTec.EIF.Messages.Definitions;
 	using torneTec.EIF.Messages.Definitions.Interfaces;
 	using torneTec.EIF;
     /// <summary>
@@ -22,7 +23,7 @@ using System;
     {
         private Access access;
         private torneTec.EIF.Container Handle;
-        torneTec.EIF.Messages.Definitions.Interfaces.IFMessages IFMsg;
+        IFMessages IFMsg;
         private IDataAccessor<string> datName;
         private IDataAccessor<ulong> datAddress;
         private IDataAccessor<ulong> datLength;
@@ -59,7 +60,7 @@ using System;
 		/// <summary>
 		///   Constructor  
 		/// </summary>
-		public torneTec_EIF_torneTec_INTERNAL_BYPASS(Access access, torneTec.EIF.Messages.Definitions.Interfaces.IFMessages IFMsg, IObjectBase obj): base()
+		public torneTec_EIF_torneTec_INTERNAL_BYPASS(Access access, IFMessages IFMsg, IObjectBase obj): base()
         {
 			this.IFMsg = IFMsg;
 			InitBase(access, obj);
@@ -70,7 +71,7 @@ using System;
 		/// </summary>
 		public torneTec_EIF_torneTec_INTERNAL_BYPASS(Access access,
 											Dictionary<string, object> values,
-											IObjectBase obj, string swModule, torneTec.EIF.Messages.Definitions.Interfaces.IFMessages IFMsg): base()
+											IObjectBase obj, string swModule, IFMessages IFMsg): base()
         {
 			IAccessTransaction transaction;
 			this.IFMsg = IFMsg;
@@ -136,7 +137,7 @@ using System;
 			{
 				if(showWarning_1)
 				{
-					IFMsg.AddMessage(torneTec.EIF.Messages.Definitions.MessageType.Warning, moduleStr, null, "The required symbol: 'DsEcuIntSvcExtToolCfg' was not found in the Software Module '{0}'. The corresponding parameter will be set to a default value (0x00000000) in the exported A2L file.", swModule);
+					IFMsg.AddMessage(MessageType.Warning, moduleStr, null, "The required symbol: 'DsEcuIntSvcExtToolCfg' was not found in the Software Module '{0}'. The corresponding parameter will be set to a default value (0x00000000) in the exported A2L file.", swModule);
 					showWarning_1 = false;
 				}	
 			}
@@ -147,7 +148,7 @@ using System;
 			{
 				if(showWarning_2)
 				{
-					IFMsg.AddMessage(torneTec.EIF.Messages.Definitions.MessageType.Warning, moduleStr, null, "The required symbol: 'DsEcuIntSvcIntModuleCfg' was not found in the Software Module '{0}'. The corresponding parameter will be set to a default value (0x00000000) in the exported A2L file.", swModule);
+					IFMsg.AddMessage(MessageType.Warning, moduleStr, null, "The required symbol: 'DsEcuIntSvcIntModuleCfg' was not found in the Software Module '{0}'. The corresponding parameter will be set to a default value (0x00000000) in the exported A2L file.", swModule);
 					showWarning_2 = false;
 				}	
 			}
@@ -281,7 +282,7 @@ using System;
             IObjectBase appSWModule = relSWModules.Children(appl).Where(o => datName.GetValue(o) == SWModuleName).FirstOrDefault();
 			if(appSWModule == null)
 			{
-				IFMsg.AddMessage(torneTec.EIF.Messages.Definitions.MessageType.Warning, moduleStr, null, "The '{0}' exporter was not able to generate the interface '{1}' IF_DATA block. The configured Software Module '{2}' was not found. Please fix the exporter configuration.", datName.GetValue(a2l), ifDataType, SWModuleName);
+				IFMsg.AddMessage(MessageType.Warning, moduleStr, null, "The '{0}' exporter was not able to generate the interface '{1}' IF_DATA block. The configured Software Module '{2}' was not found. Please fix the exporter configuration.", datName.GetValue(a2l), ifDataType, SWModuleName);
                 return "";
 			}
 
@@ -303,7 +304,7 @@ using System;
 			// string. The missing configuration symbols earlier only raise warnings.
 			if(tagProcessor == null)
 			{
-				IFMsg.AddMessage(torneTec.EIF.Messages.Definitions.MessageType.Error, moduleStr, null, "The required tag: 'PROCESSORTYPE' was not found in the Software Module '{0}'. The A2L file will not be created. Please fix this problem in the Software Module description file.", SWModuleName);
+				IFMsg.AddMessage(MessageType.Error, moduleStr, null, "The required tag: 'PROCESSORTYPE' was not found in the Software Module '{0}'. The A2L file will not be created. Please fix this problem in the Software Module description file.", SWModuleName);
 				return "";
 			}
 			string processorType = datValue.GetValue(tagProcessor);
@@ -366,7 +367,7 @@ using System;
 			}
 			if(exportFileName == "")
 			{
-				IFMsg.AddMessage(torneTec.EIF.Messages.Definitions.MessageType.Warning, moduleStr, null, "No Exporter.Srec configured for export. The 'ECUApplication' parameter is not set in the exported A2L file: {0}.", datExportFileName.GetValue(a2l));
+				IFMsg.AddMessage(MessageType.Warning, moduleStr, null, "No Exporter.Srec configured for export. The 'ECUApplication' parameter is not set in the exported A2L file: {0}.", datExportFileName.GetValue(a2l));
 			}
 			moduleResult = moduleResult.Replace("<<ECUApplication>>",  exportFileName);
 			parts = regexEvent.Split(parts[1]);			
