@@ -77,8 +77,8 @@ using System;
 			this.IFMsg = IFMsg;
 			InitBase(access, obj);
 			transaction = access.TransactionAspect.StartReadTransaction();
-			IObjectBase appl = relA2L_IF_DATAsInverse.Children(obj).First();
-			IObjectBase exporter = relExporterApplication.Children(appl).FirstOrDefault();
+			IObjectBase a2lExporter = relA2L_IF_DATAsInverse.Children(obj).First();
+			IObjectBase application = relExporterApplication.Children(a2lExporter).FirstOrDefault();
 			exportersSrec = relIFData2Srec.Children(obj).ToList();
 			// The exporter list is shared state that the ECUApplication property and its type
 			// converter read. Each load overwrites it with the SREC exporters linked to this
@@ -88,13 +88,13 @@ using System;
 			{
 				ExportersList.ListofExporters[i] = datName.GetValue(exportersSrec[i]);
 			}
-			IEnumerable<IObjectBase> SWModules = relSWModules.Children(exporter);
+			IEnumerable<IObjectBase> SWModules = relSWModules.Children(application);
 			// When no module matches swModule, selectedSWModule is null and is passed on to
 			// relSymbols.Children as is.
 			IObjectBase selectedSWModule = SWModules.Where( o => datName.GetValue(o) == swModule).FirstOrDefault();
 			IEnumerable<IObjectBase> symbols = relSymbols.Children(selectedSWModule);
 			access.TransactionAspect.EndReadTransaction(transaction);
-			bool flag1 = false, flag2 = false;
+			bool symbolFound_1 = false, symbolFound_2 = false;
 			foreach(string key in values.Keys)
 			{
 				switch (key)
@@ -108,7 +108,7 @@ using System;
 						if(dsEcuIntSvcExtToolCfgObj != null)
 						{
 							dsEcuIntSvcExtToolCfgAddress = datAddress.GetValue(dsEcuIntSvcExtToolCfgObj);
-                            flag1 = true;
+                            symbolFound_1 = true;
 						}
 						access.TransactionAspect.EndReadTransaction(transaction);
 						// A missing symbol is stored as address 0, formatted as 0x00000000.
@@ -121,7 +121,7 @@ using System;
 						if(dsEcuIntSvcIntModuleCfgObj != null)
 						{
 							dsEcuIntSvcIntModuleCfgAddress = datAddress.GetValue(dsEcuIntSvcIntModuleCfgObj);
-                            flag2 = true;
+                            symbolFound_2 = true;
 						}
 						access.TransactionAspect.EndReadTransaction(transaction);
 						DsEcuIntSvcIntModuleCfg = "0x" + dsEcuIntSvcIntModuleCfgAddress.ToString("X8");
@@ -133,7 +133,7 @@ using System;
 			}
 			// Each warning is shown once until a load finds the symbol again. The flags are
 			// static, so this suppression is shared by all instances.
-			if (!flag1)
+			if (!symbolFound_1)
 			{
 				if(showWarning_1)
 				{
@@ -144,7 +144,7 @@ using System;
 			else
 				showWarning_1 = true;
 
-			if (!flag2)
+			if (!symbolFound_2)
 			{
 				if(showWarning_2)
 				{
@@ -297,8 +297,8 @@ using System;
 				moduleContentTempl = reader.ReadToEnd();
 			}
 			
-			IObjectBase applSWModule = relApplication2SWModuleOrig.Children(appl).Where(o => datName.GetValue(o) == SWModuleName).FirstOrDefault();
-			IEnumerable<IObjectBase> tags = GetInterfaceTags(applSWModule);
+			IObjectBase swModuleOrig = relApplication2SWModuleOrig.Children(appl).Where(o => datName.GetValue(o) == SWModuleName).FirstOrDefault();
+			IEnumerable<IObjectBase> tags = GetInterfaceTags(swModuleOrig);
 			IObjectBase tagProcessor = tags.Where(o => datName.GetValue(o) == "PROCESSORTYPE").FirstOrDefault();
 			// A missing PROCESSORTYPE tag is an error that aborts this block and returns an empty
 			// string. The missing configuration symbols earlier only raise warnings.
