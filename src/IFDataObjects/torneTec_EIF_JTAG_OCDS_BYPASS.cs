@@ -87,8 +87,7 @@ namespace IFDataObjects
             IEnumerable<IObjectBase> SWModuleOrigs = relApplication2SWModuleOrig.Children(ApplicationObjBase);
             IObjectBase SWModuleOrig = SWModuleOrigs.Where(o => (datName.GetValue(o) == swModule)).FirstOrDefault();
             IEnumerable<IObjectBase> tags = GetInterfaceTags(SWModuleOrig);
-            IEnumerable<IObjectBase> tagsForListOfProcessors = tags;
-            IObjectBase tagProcessorTypes = (tagsForListOfProcessors.Where(o => (datName.GetValue(o) == "PROCESSORTYPES"))).FirstOrDefault();
+            IObjectBase tagProcessorTypes = tags.Where(o => (datName.GetValue(o) == "PROCESSORTYPES")).FirstOrDefault();
             if (null == tagProcessorTypes)
             {
                 IFMsg.AddMessage(MessageType.ERROR, moduleStr, null, "The required tag: 'PROCESSORTYPES' was not found in the Software Module '{0}'. The interface description will not be created. Please fix this in the Software Module description file.", swModule);
@@ -105,8 +104,7 @@ namespace IFDataObjects
                 ProcessorsList.ListofProcessors.Add(datName.GetValue(LoP[i]), datValue.GetValue(LoP[i]));
             }
 
-            IEnumerable<IObjectBase> tagsForJTAGFrequencies = tags;
-            IObjectBase tagJTAGFreq = (tagsForJTAGFrequencies.Where(o => (datName.GetValue(o) == "JTAGFrequencies"))).FirstOrDefault();
+            IObjectBase tagJTAGFreq = tags.Where(o => (datName.GetValue(o) == "JTAGFrequencies")).FirstOrDefault();
             if (null == tagJTAGFreq)
             {
                 IFMsg.AddMessage(MessageType.ERROR, moduleStr, null, "The required tag: 'JTAGFrequencies' was not found in the Software Module '{0}'. The interface description will not be created. Please fix this in the Software Module description file.", swModule);
