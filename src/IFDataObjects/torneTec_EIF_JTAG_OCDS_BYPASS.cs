@@ -82,8 +82,8 @@ namespace IFDataObjects
             // First() throws if obj has no parent IF_DATA node. The later lookups use
             // FirstOrDefault, so a missing module shows up as an empty tag list and then as the
             // missing-tag error.
-            IObjectBase A2L_IF_DATAsInverse = relA2L_IF_DATAsInverse.Children(obj).First();
-            IObjectBase ApplicationObjBase = relExporterApplication.Children(A2L_IF_DATAsInverse).FirstOrDefault();
+            IObjectBase A2LExporterObjBase = relA2L_IF_DATAsInverse.Children(obj).First();
+            IObjectBase ApplicationObjBase = relExporterApplication.Children(A2LExporterObjBase).FirstOrDefault();
             IEnumerable<IObjectBase> SWModuleOrigs = relApplication2SWModuleOrig.Children(ApplicationObjBase);
             IObjectBase SWModuleOrig = SWModuleOrigs.Where(o => (datName.GetValue(o) == swModule)).FirstOrDefault();
             IEnumerable<IObjectBase> tags = GetInterfaceTags(SWModuleOrig);
@@ -739,15 +739,15 @@ namespace IFDataObjects
 		//
 		public string GetA2LModule(object a2lObj, object applObj, int moduleNo, string SWModuleName)
 		{
-			IObjectBase A2L_IF_DATA = (IObjectBase)a2lObj;
+			IObjectBase A2LExporterObjBase = (IObjectBase)a2lObj;
 			IObjectBase ApplicationObjBase = (IObjectBase)applObj;
             
-            IEnumerable<IObjectBase> SWModuleOrigs = relSWModules.Children(ApplicationObjBase);
-            IObjectBase SWModuleOrig = SWModuleOrigs.Where(o => (datName.GetValue(o) == SWModuleName)).FirstOrDefault();
+            IEnumerable<IObjectBase> SWModules = relSWModules.Children(ApplicationObjBase);
+            IObjectBase SWModule = SWModules.Where(o => (datName.GetValue(o) == SWModuleName)).FirstOrDefault();
             
-            if (null == SWModuleOrig)
+            if (null == SWModule)
             {
-                IFMsg.AddMessage(MessageType.WARNING, moduleStr, null, "The '{0}' exporter was not able to generate the interface '{1}' IF_DATA block. The configured Software Module '{2}' was not found. Please fix the exporter configuration.", datName.GetValue(A2L_IF_DATA), ifDataType, SWModuleName);
+                IFMsg.AddMessage(MessageType.WARNING, moduleStr, null, "The '{0}' exporter was not able to generate the interface '{1}' IF_DATA block. The configured Software Module '{2}' was not found. Please fix the exporter configuration.", datName.GetValue(A2LExporterObjBase), ifDataType, SWModuleName);
                 return "";
             }
 
@@ -779,11 +779,11 @@ namespace IFDataObjects
             moduleString += bpString[0];
 
             // get the access to interface and application object
-            IObjectBase applicationObjBase = relApplication2TSystem.Children(ApplicationObjBase).FirstOrDefault();
+            IObjectBase targetSystemObjBase = relApplication2TSystem.Children(ApplicationObjBase).FirstOrDefault();
 
-            // Evaluate flags of Application
-            uint flags = datFlags.GetValue(applicationObjBase);
-            if (null != applicationObjBase && 0 != flags)
+            // Evaluate flags of the application's target system
+            uint flags = datFlags.GetValue(targetSystemObjBase);
+            if (null != targetSystemObjBase && 0 != flags)
             {
                 // Check for MSB_LAST
                 if (0x01 == (flags & 0x01))
@@ -836,7 +836,7 @@ namespace IFDataObjects
 			string tempString = bpString[0];
 
 			// Export Service Function Calls
-            IEnumerable<IObjectBase> svcFcnCalls = relApplSvcFcnCalls.Children(SWModuleOrig);
+            IEnumerable<IObjectBase> svcFcnCalls = relApplSvcFcnCalls.Children(SWModule);
             foreach (IObjectBase svcInstance in svcFcnCalls)
             {
                 EventAdder.AddEvent(tempString, ref moduleString, datServiceInstance.GetValue(svcInstance), datServiceID.GetValue(svcInstance));
