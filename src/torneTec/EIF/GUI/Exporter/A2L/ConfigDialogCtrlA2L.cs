@@ -192,10 +192,9 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                     dir = FixPath(dir);
                     bool isProjectPath = false;
 
-                    string projPath = "";
                     // The project folder gets a trailing backslash so that joining it with a
                     // relative directory and building the Uri below both treat it as a directory.
-                    projPath = ifGUILib.GetProjectFolder() + "\\";
+                    string projPath = ifGUILib.GetProjectFolder() + "\\";
 
                     // if relative path
 
@@ -267,8 +266,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                     dir = FixPath(dir);
                     bool isProjectPath = false;
 
-                    string projPath = "";
-                    projPath = ifGUILib.GetProjectFolder() + "\\";
+                    string projPath = ifGUILib.GetProjectFolder() + "\\";
 
                     // if relative path
                     if (dir.StartsWith(".") || (!dir.StartsWith("\\") && (dir.IndexOf(":") != 1)))
