@@ -13,7 +13,7 @@ namespace torneTec.EIF.GUI.Exporter.A2L
 {
     public partial class ConfigDialogCtrlA2L : UserControl, IFWizChildControls
     {
-        #region Set/Get /Get
+        #region Set/Get
 
         public DataGridView DataGridViewA2LInformation
         {
@@ -164,12 +164,12 @@ namespace torneTec.EIF.GUI.Exporter.A2L
             // into backslashes above.
             if (regexInvalidFileNameChars.IsMatch(file))
             {
-			    string filename = "The Export filename '" + file;
+			    string errorStart = "The Export filename '" + file;
 			    if (allowEmpty)
 			    {
-				    filename = "The Source A2L filename '" + file;
+				    errorStart = "The Source A2L filename '" + file;
 			    }
-                retError = filename + "' contains characters that are not allowed for file names. A file name must not contain one of the following characters: \\ / : * ? \" < > |.";
+                retError = errorStart + "' contains characters that are not allowed for file names. A file name must not contain one of the following characters: \\ / : * ? \" < > |.";
                 return false;
             }
 
@@ -563,13 +563,13 @@ namespace torneTec.EIF.GUI.Exporter.A2L
             // Stops WinForms from installing its synchronization context during the DoEvents calls
             // and the dialog below.
             WindowsFormsSynchronizationContext.AutoInstall = false;
-            IObjectBase ioB = (IObjectBase)dataGridViewA2LInformation.Rows[rowIndex].Tag;
+            IObjectBase ifData = (IObjectBase)dataGridViewA2LInformation.Rows[rowIndex].Tag;
 
             IAccessTransaction tr = this.access.TransactionAspect.StartReadTransaction();
             // Lists the object's data accessors minus the fixed ones shown in the grid or used for
             // bookkeeping; only the rest get a parameter dialog.
             IEnumerable<string> lstrMemberNames =
-                this.access.DataAspect.GetDataAccessor<IEnumerable<string>>("DataAccessorNames").GetValue(ioB)
+                this.access.DataAspect.GetDataAccessor<IEnumerable<string>>("DataAccessorNames").GetValue(ifData)
                     .Except(new string[] { "DataAccessorNames", "EntityTypeName", "IsDeleted", "Enabled", "SWModule" });
             // The query is lazy, so the Except and the Any call below run after the read
             // transaction has ended.
@@ -580,13 +580,13 @@ namespace torneTec.EIF.GUI.Exporter.A2L
                 Application.DoEvents();
 
                 tr = this.access.TransactionAspect.StartReadTransaction();
-                string strEntityTypeName = this.datEntityTypeName.GetValue(ioB);
+                string strEntityTypeName = this.datEntityTypeName.GetValue(ifData);
                 this.access.TransactionAspect.EndReadTransaction(tr);
 
                 // The dialog is created even when it is not shown. The entity type name loses its
                 // prefix for display, and the SW module cell value is passed as is, which may be
                 // null.
-                IFDATAParamsDialog dlgParams = new IFDATAParamsDialog(lstrMemberNames, strEntityTypeName.Replace(if_data_types_prefix, ""), access, ioB, (String)dataGridViewA2LInformation.Rows[rowIndex].Cells[this.ColSWModule.Index].Value);
+                IFDATAParamsDialog dlgParams = new IFDATAParamsDialog(lstrMemberNames, strEntityTypeName.Replace(if_data_types_prefix, ""), access, ifData, (String)dataGridViewA2LInformation.Rows[rowIndex].Cells[this.ColSWModule.Index].Value);
                 if (showConfDialog)
                 {
                     dlgParams.ShowDialog(this);
@@ -665,18 +665,18 @@ namespace torneTec.EIF.GUI.Exporter.A2L
 
             bool imported = false;
 
-            IObjectBase ioB = (IObjectBase)dataGridViewA2LInformation.Rows[e.RowIndex].Tag;
+            IObjectBase ifData = (IObjectBase)dataGridViewA2LInformation.Rows[e.RowIndex].Tag;
 
             // Both the enabled flag and the SW module are written inside one write transaction,
             // which ends before ConfigureInformation opens its own read transactions.
             IAccessTransaction tr = this.access.TransactionAspect.StartWriteTransaction(true);
             if (dataGridViewA2LInformation.Columns[e.ColumnIndex].Index == this.ColSelected.Index)
             {
-                this.datEnabled.SetValue(ioB, (Boolean)dataGridViewA2LInformation.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
+                this.datEnabled.SetValue(ifData, (Boolean)dataGridViewA2LInformation.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
             }
             if (dataGridViewA2LInformation.Columns[e.ColumnIndex].Index == this.ColSWModule.Index)
             {
-                this.datSWModule.SetValue(ioB, (String)dataGridViewA2LInformation.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
+                this.datSWModule.SetValue(ifData, (String)dataGridViewA2LInformation.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
                 imported = true;
             }
             this.access.TransactionAspect.EndWriteTransaction(tr);
